@@ -39,7 +39,7 @@ namespace ralviVo.Devices
             public string Mfg = "";
             public string DeviceDesc = "";
 
-            public bool IsPIC32USBSerial { get { return ID1.StartsWith("VID_230E&PID_"); } }
+            public bool IsPIC32USBSerial { get { return ID1.StartsWith("VID_230E&PID_", StringComparison.OrdinalIgnoreCase); } }
 
             public bool IseDAQDevice
             {
@@ -50,7 +50,7 @@ namespace ralviVo.Devices
                         if (this.Mfg == "ralviVo")
                             return true;
                     }
-                    return ID1.Contains(ralviVoTag) || this.IsPIC32USBSerial;
+                    return ID1.IndexOf(ralviVoTag, StringComparison.OrdinalIgnoreCase) != -1 || this.IsPIC32USBSerial;
                 }
             }
 
@@ -71,7 +71,7 @@ namespace ralviVo.Devices
 
                         // Get rid of the 'ralviVo'
                         if (ret.StartsWith("ralviVo "))
-                            ret = ret.Substring(5);
+                            ret = ret.Substring(8);
 
                         return ret;
                     }
@@ -79,14 +79,14 @@ namespace ralviVo.Devices
                     if (!string.IsNullOrEmpty(this.Mfg) && this.Mfg == "ralviVo")
                     {
                         if (this.DeviceDesc.StartsWith("ralviVo "))
-                            return this.DeviceDesc.Substring(5);
+                            return this.DeviceDesc.Substring(8);
                         else
                             return this.DeviceDesc;
                     }
 
                     // Device name is off the end of the tag
                     string s = ID1.Substring(0, ID1.Length - 1);
-                    int start = s.IndexOf(ralviVoTag) + ralviVoTag.Length;
+                    int start = s.IndexOf(ralviVoTag, StringComparison.OrdinalIgnoreCase) + ralviVoTag.Length;
                     string ret2 = s.Substring(start);
                     return ret2;
                 }

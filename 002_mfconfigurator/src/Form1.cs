@@ -15,12 +15,12 @@ using QuadSensor_Configurator.Function;
 
 namespace QuadSensor_Configurator
 {
-	using MigraDoc.DocumentObjectModel;
-	using MigraDoc.DocumentObjectModel.Tables;
-	using PdfSharp.Pdf;
-	using PdfSharp.Drawing;
-	using PdfSharp.Drawing.Layout;
-	using MigraDoc.Rendering;
+	using MigraDocCore.DocumentObjectModel;
+	using MigraDocCore.DocumentObjectModel.Tables;
+	using PdfSharpCore.Pdf;
+	using PdfSharpCore.Drawing;
+	using PdfSharpCore.Drawing.Layout;
+	using MigraDocCore.Rendering;
 
 	/// <summary>
 	/// This is the main window of the program. Nearly everything

@@ -3,8 +3,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Globalization;
 using System.Drawing;
-using MigraDoc.DocumentObjectModel;
-using Report;
+using MigraDocCore.DocumentObjectModel;
+using IReportGenerator = QuadSensor_Configurator.Report.IReportGenerator;
+using Color = System.Drawing.Color;
 
 namespace QuadSensor_Configurator.Function
 {

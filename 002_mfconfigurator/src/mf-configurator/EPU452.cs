@@ -66,6 +66,9 @@ namespace QuadSensor_Configurator
 
         private string LineIn = "";
 
+        // Mono never raises SerialPort.DataReceived: there the timer hands on what is waiting.
+        private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+
         public EPU452()
         {
             SP = new SerialPort();
@@ -95,6 +98,8 @@ namespace QuadSensor_Configurator
         private void TimerTick(object sender, EventArgs e)
         {
             if (!SP.IsOpen) return;
+
+            if (IsMono && SP.BytesToRead > 0) DataReceived(SP, null);
 
             if (SendQueue.Count == 0) return;
 

@@ -1,6 +1,6 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using MigraDoc.Rendering.Forms;
 using MigraDoc.Rendering.Printing;
 using MigraDoc.RtfRendering;
@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using PrintDocument = System.Drawing.Printing.PrintDocument;
 using PrinterSettings = System.Drawing.Printing.PrinterSettings;
 using PrintRange = System.Drawing.Printing.PrintRange;
+using BorderStyle = System.Windows.Forms.BorderStyle;
 
 using QuadSensor_Configurator.Properties;
 
@@ -19,9 +20,9 @@ namespace QuadSensor_Configurator
     public class Report : Form
     {
         #region Public Constants
-        public static readonly MigraDoc.DocumentObjectModel.Color TableBorder = new MigraDoc.DocumentObjectModel.Color(81, 125, 192);
-        public static readonly MigraDoc.DocumentObjectModel.Color TableBlue = new MigraDoc.DocumentObjectModel.Color(235, 240, 249);
-        public static readonly MigraDoc.DocumentObjectModel.Color TableGray = new MigraDoc.DocumentObjectModel.Color(242, 242, 242);
+        public static readonly MigraDocCore.DocumentObjectModel.Color TableBorder = new MigraDocCore.DocumentObjectModel.Color(81, 125, 192);
+        public static readonly MigraDocCore.DocumentObjectModel.Color TableBlue = new MigraDocCore.DocumentObjectModel.Color(235, 240, 249);
+        public static readonly MigraDocCore.DocumentObjectModel.Color TableGray = new MigraDocCore.DocumentObjectModel.Color(242, 242, 242);
 
         public class CalData
         {
@@ -664,11 +665,13 @@ namespace QuadSensor_Configurator
         private void bnZoomIn_Click(object sender, EventArgs e)
         {
             pagePreview.ZoomPercent = (Int32)(pagePreview.ZoomPercent / 0.8);
+            UpdateStatusBar();
         }
 
         private void bnZoomOut_Click(object sender, EventArgs e)
         {
             pagePreview.ZoomPercent = (Int32)(pagePreview.ZoomPercent * 0.8);
+            UpdateStatusBar();
         }
         #endregion
 

@@ -23,7 +23,7 @@ namespace QuadSensor_Configurator
         //Store the file location
         private string Filename()
         {
-            string folder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ralviVo\\MF Configurator");
+            string folder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ralviVo", "MF Configurator");
             if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
             return folder + Path.DirectorySeparatorChar + "Recent.xml";
         }

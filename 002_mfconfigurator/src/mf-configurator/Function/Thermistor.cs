@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 namespace QuadSensor_Configurator.Function
 {

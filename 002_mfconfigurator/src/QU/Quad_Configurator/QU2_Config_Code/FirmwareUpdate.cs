@@ -599,8 +599,14 @@ namespace QuadSensor_Configurator
 
         private void UpdateWork()
         {
-            if (TheUpdater.Go())
-                BeginInvoke(UpdateMainDone);
+            var ok = TheUpdater.Go();
+            BeginInvoke((MethodInvoker) (() =>
+            {
+                SP.Open(); // The Updater had the port: the channel updates go through it again.
+                MessageBox.Show(TheUpdater.TheMessage, Text, MessageBoxButtons.OK, TheUpdater.IsError ? MessageBoxIcon.Error : MessageBoxIcon.Information);
+                if (ok)
+                    UpdateMainDone();
+            }));
         }
 
         private void UpdateMainDoneFunc()
