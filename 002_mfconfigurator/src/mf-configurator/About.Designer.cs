@@ -118,7 +118,7 @@ namespace QuadSensor_Configurator
 		    // 
 		    this.bnOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
 		    this.bnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
-		    this.bnOK.Location = new System.Drawing.Point(197, 133);
+		    this.bnOK.Location = new System.Drawing.Point(293, 133);
 		    this.bnOK.Name = "bnOK";
 		    this.bnOK.Size = new System.Drawing.Size(75, 23);
 		    this.bnOK.TabIndex = 9;
@@ -131,7 +131,7 @@ namespace QuadSensor_Configurator
 		    this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 		    this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		    this.CancelButton = this.bnOK;
-		    this.ClientSize = new System.Drawing.Size(284, 168);
+		    this.ClientSize = new System.Drawing.Size(380, 168);
 		    this.Controls.Add(this.bnOK);
 		    this.Controls.Add(this.lbHardware);
 		    this.Controls.Add(this.label1);
