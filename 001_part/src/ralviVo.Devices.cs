@@ -301,15 +301,15 @@ namespace ralviVo.Devices
         public const uint CDB_REPORT_BYTES = 0x00000001;
 
         [DllImport("msports.dll")]
-        public static extern int ComDBOpen(out int PHComDB);
+        public static extern int ComDBOpen(out IntPtr PHComDB);
 
         [DllImport("msports.dll")]
-        public static extern int ComDBReleasePort(int PHComDB, int ComNumber);
+        public static extern int ComDBReleasePort(IntPtr PHComDB, int ComNumber);
 
         [DllImport("msports.dll")]
-        public static extern int ComDBClose(int PHComDB);
+        public static extern int ComDBClose(IntPtr PHComDB);
 
         [DllImport("msports.dll")]
-        public static extern int ComDBGetCurrentPortUsage(int PHComDB, byte[] buffer, int BufferSize, uint ReportType, out Int64 MaxPortsReported);
+        public static extern int ComDBGetCurrentPortUsage(IntPtr PHComDB, byte[] buffer, int BufferSize, uint ReportType, out Int64 MaxPortsReported);
     }
 }

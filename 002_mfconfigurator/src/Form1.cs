@@ -921,6 +921,8 @@ namespace QuadSensor_Configurator
 			int fnum = Array.IndexOf( FunctionListShort, func );
 			if (fnum == -1)
 				fnum = Array.IndexOf( FunctionListLong, func );
+			if (fnum == -1)	// a name neither list holds: the function of the panel built for it
+				fnum = con is mV ? 1 : con is pH ? 2 : 0;
 
 			ChannelFunction[n] = func;
 

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using QuadSensor_Configurator;
 using QuadSensor_Configurator.Function;
@@ -71,6 +73,28 @@ namespace MFConfigurator.Tests
 					Assert.True( WaitFor( () => Get<ComboBox>( Panels( f )[0], "cbDP" ).Text == "0" ) );
 					Assert.Equal( "0.5", Get<ComboBox>( f, "cbIntPer" ).Text );
 				}
+			}
+		}
+
+		[Fact]
+		public void AveragingKeepsItsValueUnderACommaDecimalLocale()
+		{
+			// The device writes and reads its averaging with a dot, whatever the user's locale.
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo( "de-DE" );
+			try {
+				using (Device d = new Device())
+				using (Form1 f = d.Connected()) {
+					ComboBox averaging = Get<ComboBox>( f, "cbIntPer" );
+					Assert.Equal( 9, averaging.SelectedIndex );
+					averaging.SelectedIndex = 4;
+					Assert.True( WaitFor( () => d.Log.Contains( "> EPU452 Averaging 0.5 s" ) ) );
+					WaitFor( () => false, 500 );
+					Assert.Equal( 4, averaging.SelectedIndex );
+					Assert.Equal( new[] { "< set averaging 0.5" }, d.Log.Split( '\n' ).Where( l => l.Contains( "< set averaging" ) ).Select( l => l.Substring( l.IndexOf( '<' ) ).Trim() ) );
+				}
+			} finally {
+				Thread.CurrentThread.CurrentCulture = culture;
 			}
 		}
 

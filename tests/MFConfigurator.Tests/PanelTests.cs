@@ -56,5 +56,19 @@ namespace MFConfigurator.Tests
 				Assert.DoesNotContain( epu.SendQueue, s => s.StartsWith( "get channel 1" ) );
 			}
 		}
+
+		[Fact]
+		public void NamesOutsideTheListsGetTheTabOfTheirPanel()
+		{
+			using (Form1 f = NewForm()) {
+				Call( f, "FunctionChanged", 1, "pH-ISE" );
+				Call( f, "FunctionChanged", 2, "Calibrate" );
+				FunctionPanel[] panels = Get<FunctionPanel[]>( f, "Panel" );
+				TabPage[] tabs = Get<TabPage[]>( f, "Tab" );
+				Assert.True( WaitFor( () => panels[0] is pH && panels[1] is Off ) );
+				Assert.Equal( "1: pH&ISE", tabs[0].Text );
+				Assert.Equal( "2: Off", tabs[1].Text );
+			}
+		}
 	}
 }

@@ -132,7 +132,7 @@ namespace QuadSensor_Configurator
 
         public void SetAveraging(double d)
         {
-            SendQueue.Enqueue((HWVerNum >= 14 ? "set averaging" : "set integration") + " " + d.ToString("F1"));
+            SendQueue.Enqueue((HWVerNum >= 14 ? "set averaging" : "set integration") + " " + d.ToString("F1", CultureInfo.InvariantCulture));
         }
 
         public void GetVersion()
@@ -256,7 +256,7 @@ namespace QuadSensor_Configurator
             string[] sa = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (sa.Length != 4) return;
             double d;
-            if (double.TryParse(sa[2], out d))
+            if (double.TryParse(sa[2], NumberStyles.Float, CultureInfo.InvariantCulture, out d))
             {
                 AveragingPeriod(d);
             }
