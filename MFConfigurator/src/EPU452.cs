@@ -127,7 +127,7 @@ namespace QuadSensor_Configurator
 
         public void ClearCommandLine()
         {
-            SendQueue.Enqueue('\x1b'.ToString(CultureInfo.InvariantCulture));
+            SendQueue.Enqueue("\x1b");
         }
 
         public void SetAveraging(double d)
@@ -178,14 +178,14 @@ namespace QuadSensor_Configurator
             LineIn += System.Text.Encoding.GetEncoding("Windows-1252").GetString(data);
             while (true)
             {
-                int wh = LineIn.IndexOf("\n");
-                if (wh == -1)
+                int eol = LineIn.IndexOf("\n");
+                if (eol == -1)
                 {
                     return;
                 }
 
-                string line = LineIn.Substring(0, wh).Trim();
-                LineIn = LineIn.Remove(0, wh + 1);
+                string line = LineIn.Substring(0, eol).Trim();
+                LineIn = LineIn.Remove(0, eol + 1);
 
                 if (Reconfiguring)
                 {
@@ -331,9 +331,9 @@ namespace QuadSensor_Configurator
         {
             string[] sa = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (sa.Length != 10) return;
-            string[] unit = { sa[2], sa[4], sa[6], sa[8] };
-            string[] val = { sa[3], sa[5], sa[7], sa[9] };
-            NewRaw(unit, val);
+            string[] val = { sa[2], sa[4], sa[6], sa[8] };
+            string[] unit = { sa[3], sa[5], sa[7], sa[9] };
+            NewRaw(val, unit);
         }
 
         private void ProcessConfigured(string line)
