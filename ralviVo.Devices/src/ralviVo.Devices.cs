@@ -87,8 +87,7 @@ namespace ralviVo.Devices
                     // Device name is off the end of the tag
                     string s = ID1.Substring(0, ID1.Length - 1);
                     int start = s.IndexOf(ralviVoTag, StringComparison.OrdinalIgnoreCase) + ralviVoTag.Length;
-                    string ret2 = s.Substring(start);
-                    return ret2;
+                    return s.Substring(start);
                 }
             }
         }
@@ -133,7 +132,7 @@ namespace ralviVo.Devices
                                                         Service = rkSub.GetValue("Service") as string ?? "",
                                                         ID1 = pid,
                                                         ID2 = sub,
-                                                        Path = @vid + "\\" + pid + "\\" + sub
+                                                        Path = vid + "\\" + pid + "\\" + sub
                                                     });
                                                     continue;
                                                 }
@@ -147,7 +146,7 @@ namespace ralviVo.Devices
                                                         Service = rkSub.GetValue("Service") as string ?? "",
                                                         ID1 = pid,
                                                         ID2 = sub,
-                                                        Path = @vid + "\\" + pid + "\\" + sub,
+                                                        Path = vid + "\\" + pid + "\\" + sub,
                                                         Mfg = rkSub.GetValue("Mfg") as string ?? "",
                                                         DeviceDesc = rkSub.GetValue("DeviceDesc") as string ?? "",
                                                         PortName = rkDevParam == null ? "" : rkDevParam.GetValue("PortName") as string ?? ""
