@@ -350,7 +350,7 @@ namespace QuadSensor_Configurator
 			this.Channel.Name = "Channel";
 			this.Channel.ReadOnly = true;
 			this.Channel.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
-			this.Channel.Width = kXTickInt;
+			this.Channel.Width = 60;
 			// 
 			// Function
 			// 
@@ -665,7 +665,7 @@ namespace QuadSensor_Configurator
 				dgvReadings.Rows[i].Cells[0].Value = (i + 1).ToString();
 
 			for (int i = 1; i <= 10; i++)
-				cbIntPer.Items.Add( ((double)i/10.0).ToString("F1") );
+				cbIntPer.Items.Add( (i/10.0).ToString("F1") );
 
 			// Setup the charts
 			SetupCharts();
@@ -722,11 +722,11 @@ namespace QuadSensor_Configurator
 		/// <param name="e">Event data.</param>
 		private void OpenRecentFile( object sender, EventArgs e )
 		{
-			ToolStripItem menunum = sender as ToolStripItem;
+			ToolStripItem item = sender as ToolStripItem;
 			if (sender == null)
 				return;
 			
-			FileInfo fi = menunum.Tag as FileInfo;
+			FileInfo fi = item.Tag as FileInfo;
 			if (fi == null)
 				return;
 			
@@ -1179,7 +1179,7 @@ namespace QuadSensor_Configurator
 		}
 
 		/// <summary>
-		/// Read the initial state from the device. This is called as B part of startup
+		/// Read the initial state from the device. This is called as part of startup
 		/// and also when we are re-connecting due to a Load Configuration.
 		/// </summary>
 		/// <returns><c>true</c>, if initial state from device was readed, <c>false</c> otherwise.</returns>
