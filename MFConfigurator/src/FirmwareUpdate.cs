@@ -75,7 +75,7 @@ namespace QuadSensor_Configurator
             TimeoutFromDevice
         }
 
-        private int nnn = 51;
+        private int ReadsBeforeSkip = 51;
 
         private WaitResult WaitFor(char c)
         {
@@ -86,8 +86,8 @@ namespace QuadSensor_Configurator
                 try
                 {
                     // Seems to work but I don't know why...
-                    if (nnn > 0)
-                        if (--nnn == 0)
+                    if (ReadsBeforeSkip > 0)
+                        if (--ReadsBeforeSkip == 0)
                             SerialPort.ReadByte();
                     
                     var res = SerialPort.ReadByte();
@@ -200,17 +200,17 @@ namespace QuadSensor_Configurator
                 if (line[0] != ':')
                     continue;
                 int.Parse(line.Substring(1, 2), NumberStyles.AllowHexSpecifier);
-                var offset = uint.Parse(line.Substring(3, 4), System.Globalization.NumberStyles.AllowHexSpecifier);
-                var recordType = int.Parse(line.Substring(7, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
+                var offset = uint.Parse(line.Substring(3, 4), NumberStyles.AllowHexSpecifier);
+                var recordType = int.Parse(line.Substring(7, 2), NumberStyles.AllowHexSpecifier);
                 var data = line.Substring(9, line.Length - 11);
                 switch (recordType)
                 {
                     case 0: // Normal data
                         offset |= (uint) (segm << 16);
                         var bdata = new byte[data.Length/2];
-                        uint uu = 0;
+                        uint pos = 0;
                         for (var i = 0; i < data.Length; i += 2)
-                            bdata[uu++] = byte.Parse(data.Substring(i, 2), System.Globalization.NumberStyles.AllowHexSpecifier);
+                            bdata[pos++] = byte.Parse(data.Substring(i, 2), NumberStyles.AllowHexSpecifier);
                         Prog.AddBlock(offset, bdata);
                         break;
 
@@ -222,7 +222,7 @@ namespace QuadSensor_Configurator
                     case 3: // Start segment address; shouldn't come up as we're not using more than 64KB in this file
                         break;
                     case 4: // Extended linear address
-                        segm = ushort.Parse(data, System.Globalization.NumberStyles.AllowHexSpecifier);
+                        segm = ushort.Parse(data, NumberStyles.AllowHexSpecifier);
                         break;
                     case 5:
                         break;
@@ -540,10 +540,10 @@ namespace QuadSensor_Configurator
         private void LineReceived(string line)
         {
             var split = line.Split(new[] {' '}, StringSplitOptions.RemoveEmptyEntries);
-            BeginInvoke((MethodInvoker) (() => LineReceived2(split)));
+            BeginInvoke((MethodInvoker) (() => ProcessLine(split)));
         }
 
-        private void LineReceived2(string[] split)
+        private void ProcessLine(string[] split)
         {
             if (split.Length < 3)
                 return;
