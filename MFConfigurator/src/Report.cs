@@ -711,7 +711,6 @@ namespace QuadSensor_Configurator
             var renderer = pagePreview.Renderer;
             if (renderer != null)
             {
-                int pageCount = renderer.FormattedDocument.PageCount;
                 var printDocument = new MigraDocPrintDocument();
                 printDocument.PrinterSettings = ThePrinterSettings;
                 if (ThePrinterSettings.PrintRange == PrintRange.Selection)
