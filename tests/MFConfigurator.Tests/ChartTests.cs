@@ -17,8 +17,11 @@ namespace MFConfigurator.Tests
 				IntPtr unused = f.Handle;
 				EPU452 epu = Get<EPU452>( f, "Serial" );
 				Chart chart = Get<Chart>( f, "chart1" );
-				for (int i = 0; i < 310; i++)
+				// One reading at a time, as the device sends them: Mono may run a flood of BeginInvokes out of order.
+				for (int i = 0; i < 310; i++) {
 					epu.NewValues( new[] { i.ToString(), "Off", "-Over", "5" }, new[] { "mV", "Off", "pH", "pH" } );
+					Assert.True( WaitFor( () => chart.Series[0].Points.Count( p => !p.IsEmpty ) == Math.Min( i + 1, 301 ) ) );
+				}
 				Assert.True( WaitFor( () => chart.ChartAreas[0].AxisY.Maximum == 309 ) );
 
 				Assert.All( chart.Series, s => Assert.Equal( 301, s.Points.Count ) );
