@@ -193,7 +193,7 @@ namespace ralviVo.Devices
                                             if (service == null)
                                                 continue;
 
-                                            int configFlags = (int)rkSub.GetValue("ConfigFlags");
+                                            int configFlags = (int)rkSub.GetValue("ConfigFlags", 0);
 
                                             if ((configFlags & CONFIGFLAG_DISABLED) != 0)
                                                 continue;
@@ -274,7 +274,8 @@ namespace ralviVo.Devices
                                 if (rkComm != null)
                                 {
                                     string rsPort2 = rkComm.GetValue("PortName") as string;
-                                    ret.Add(rsPort2);
+                                    if (rsPort2 != null)
+                                        ret.Add(rsPort2);
                                 }
                             }
                         }

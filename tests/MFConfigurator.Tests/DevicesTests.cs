@@ -11,18 +11,20 @@ namespace MFConfigurator.Tests
 	{
 		private const string Enum = @"SYSTEM\CurrentControlSet\Enum\USB\";
 		private static readonly string[] Ids = { "VID_230E&PID_7701", "VID_230E&PID_7702", "VID_230E&PID_7703", "VID_0403&PID_7704", "VID_0403&PID_7705+ralviVo-Oxymeter0",
-			"VID_1234&PID_7706", "VID_1234&PID_7707", "VID_1234&PID_7708", "VID_1234&PID_7709" };
+			"VID_1234&PID_7706", "VID_1234&PID_7707", "VID_1234&PID_7708", "VID_1234&PID_7709", "VID_1234&PID_7710" };
 
-		private static void Device( string id, string service, string port, string friendly = "", string mfg = "", string desc = "", int configFlags = 0 )
+		private static void Device( string id, string service, string port, string friendly = "", string mfg = "", string desc = "", int? configFlags = 0 )
 		{
 			using (RegistryKey k = Registry.LocalMachine.CreateSubKey( Enum + id + @"\Inst" )) {
 				k.SetValue( "Service", service );
 				k.SetValue( "FriendlyName", friendly );
 				k.SetValue( "Mfg", mfg );
 				k.SetValue( "DeviceDesc", desc );
-				k.SetValue( "ConfigFlags", configFlags );
+				if (configFlags != null)
+					k.SetValue( "ConfigFlags", configFlags );
 				using (RegistryKey p = k.CreateSubKey( "Device Parameters" ))
-					p.SetValue( "PortName", port );
+					if (port != null)
+						p.SetValue( "PortName", port );
 			}
 		}
 
@@ -81,13 +83,15 @@ namespace MFConfigurator.Tests
 			Device( Ids[6], "testser", "COM22", configFlags: 1 );
 			Device( Ids[7], "testser", "/dev/ttyUSB9" );
 			Device( Ids[8], "testser", "COM23" );
-			ServiceList( "testser", Ids[5], Ids[6], Ids[7] );
+			Device( Ids[9], "testser", "COM24", configFlags: null );
+			ServiceList( "testser", Ids[5], Ids[6], Ids[7], Ids[9] );
 
 			string[] ports = Serial.AllPorts();
 			Assert.Contains( "COM21", ports );
 			Assert.DoesNotContain( "COM22", ports );
 			Assert.DoesNotContain( "/dev/ttyUSB9", ports );
 			Assert.DoesNotContain( "COM23", ports );
+			Assert.Contains( "COM24", ports );
 		}
 
 		[Fact]
@@ -99,7 +103,8 @@ namespace MFConfigurator.Tests
 			try {
 				Device( Ids[0], "usbser", "COM7" );
 				Device( Ids[2], "usbser", "COM10" );
-				ServiceList( "usbser", Ids[0], Ids[2] );
+				Device( Ids[1], "usbser", null );
+				ServiceList( "usbser", Ids[0], Ids[2], Ids[1] );
 				Assert.Equal( new[] { "COM7", "COM10" }, Serial.usbser.GetPortNames() );
 			} finally {
 				if (kept == null)
