@@ -84,6 +84,16 @@ namespace QuadSensor_Configurator
             Timer.Start();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Timer.Dispose();
+                SP.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         public string PortName
         {
             get { return SP.PortName; }

@@ -63,7 +63,15 @@ namespace QuadSensor_Configurator
                 return false;
             }
 
-            var result = DoSerialSend();
+            var result = false;
+            try
+            {
+                result = DoSerialSend();
+            }
+            catch (Exception ee)
+            {
+                Message("Failed: Sending update data\n" + ee.Message + "\n" + ee.StackTrace, true);
+            }
             SerialPort.Close();
             return result;
         }
@@ -172,7 +180,6 @@ namespace QuadSensor_Configurator
                 Parent.Invoke(Parent.UpdatePercent,pct);
             }
             Parent.Invoke(Parent.UpdatePercent, 100);
-            Parent.UpdatePercent(100);
             // Terminator
             var tdata = new[] {(byte) 2};
             SerialPort.Write(tdata, 0, 1);

@@ -138,6 +138,8 @@ namespace QuadSensor_Configurator
 		{
 			if (disposing && (components != null))
 				components.Dispose();
+			if (disposing)
+				Serial.Dispose();
 			base.Dispose(disposing);
 		}
 		
@@ -849,11 +851,13 @@ namespace QuadSensor_Configurator
 				if (dev.NeedToShowDialog) {
 					DialogResult result = dev.ShowDialog();
 					if (result != DialogResult.OK) {
+						dev.Dispose();
 						Close();
 						return;
 					}
 				}
 				Serial.PortName = dev.COMPort;
+				dev.Dispose();
 				
 				if( ReadInitialStateFromDevice() )
 					break;

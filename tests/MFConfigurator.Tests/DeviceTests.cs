@@ -197,6 +197,11 @@ namespace MFConfigurator.Tests
 				Click( f, "exitToolStripMenuItem_Click" );
 				Assert.False( Get<EPU452>( f, "Serial" ).IsOpen );
 				Assert.True( f.IsDisposed );
+
+				// Closing the window, not Exit, frees the port too.
+				f = d.Connected();
+				f.Close();
+				Assert.False( Get<EPU452>( f, "Serial" ).IsOpen );
 			}
 		}
 	}

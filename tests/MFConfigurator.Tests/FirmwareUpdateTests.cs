@@ -1,5 +1,9 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
+using System.Windows.Forms;
 using QuadSensor_Configurator;
 using Xunit;
 using static MFConfigurator.Tests.TestSupport;
@@ -11,6 +15,17 @@ namespace MFConfigurator.Tests
 	{
 		[Fact]
 		public void MasterThenChannelsUpdateAndTheWindowReconnects()
+		{
+			// As .NET does under a debugger: a control touched off its own thread throws.
+			Control.CheckForIllegalCrossThreadCalls = true;
+			try {
+				MasterThenChannelsUpdate();
+			} finally {
+				Control.CheckForIllegalCrossThreadCalls = false;
+			}
+		}
+
+		private static void MasterThenChannelsUpdate()
 		{
 			using (Device d = new Device())
 			using (Form1 f = d.Connected())
@@ -27,6 +42,28 @@ namespace MFConfigurator.Tests
 					Assert.Contains( "_reconfigure " + n, d.Log );
 				Get<System.Windows.Forms.DataGridView>( f, "dgvReadings" ).Rows[0].Cells[2].Value = "-";
 				Assert.True( WaitFor( () => Ready( f ) ) );
+			}
+		}
+
+		[Fact]
+		public void DeviceSilentAfterTheLoaderStartsFailsTheUpdateAndFreesThePort()
+		{
+			// A device whose loader answers '^' and then sends no block length.
+			string port = Path.Combine( Path.GetTempPath(), "mfconf-silent-" + Guid.NewGuid().ToString( "N" ) );
+			ProcessStartInfo psi = new ProcessStartInfo( "socat", "PTY,link=" + port + ",rawer,echo=0 \"SYSTEM:grep -m1 _firmware32 >/dev/null; printf ^; sleep 20\"" ) { UseShellExecute = false };
+			using (Process device = Process.Start( psi ))
+			using (EPU452 epu = new EPU452())
+			using (Answers answers = new Answers( "Master" )) {
+				Assert.True( WaitFor( () => File.Exists( port ) ) );
+				epu.PortName = port;
+				answers.Add( "OK" );
+				answers.Add( "Close" );
+				using (FirmwareUpdate update = new FirmwareUpdate( epu )) {
+					update.ShowDialog();
+					Assert.StartsWith( "Failed: ", answers.Seen[1] );
+					Assert.False( Get<SerialPort>( Get<object>( update, "TheUpdater" ), "SerialPort" ).IsOpen );
+				}
+				device.Kill();
 			}
 		}
 
